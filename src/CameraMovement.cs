@@ -9,7 +9,7 @@ public class CameraMovement : MonoBehaviour
     private Vector2 initialCameraPosition;
 
     private Vector2 smoothDeltaPosition;
-    private float cameraOffsetSpeed;
+    public float cameraOffsetSpeed = 5f;
 
     private void Awake()
     {

@@ -172,7 +172,7 @@ public class PlayerController : Singleton<PlayerController>
         }
         ActionWindow window = AudioManager.Instance.GetCurrentWindow();
 
-        if (window == ActionWindow.None)
+        if (window == ActionWindow.Miss)
         {
             onPlayerMove?.Invoke(window);
             precisionRecords[0]++;

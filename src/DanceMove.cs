@@ -1,0 +1,8 @@
+public enum DanceMove
+{
+    Up,
+    Down,
+    Left,
+    Right,
+    None
+}

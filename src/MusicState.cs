@@ -1,0 +1,5 @@
+public enum MusicState
+{
+    Intro = 0,
+    Theme = 1
+}
