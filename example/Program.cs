@@ -15,11 +15,12 @@ Skills.OnSkillConsumed += skill => Print("OnSkillConsumed " + skill.icon.name);
 Skills.OnSkillExpired += () => Print("OnSkillExpired");
 
 string[] lines = Console.In.ReadToEnd().Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-float end = (lines.Length > 0 ? Seconds(lines[^1]) : 0f) + 1f;
+float[] times = Array.ConvertAll(lines, Seconds);
+float end = (times.Length > 0 ? times[^1] : 0f) + 1f;
 int next = 0;
 while (Time.unscaledTime < end)
 {
-    for (; next < lines.Length && Seconds(lines[next]) <= Time.unscaledTime; next++)
+    for (; next < lines.Length && times[next] <= Time.unscaledTime; next++)
     {
         Apply(lines[next]);
     }
