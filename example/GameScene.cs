@@ -82,6 +82,7 @@ public class GameScene
         GameObject cameraRig = Add("CameraRig");
         cameraRig.AddComponent<CameraMovement>().cameraOffsetAmount = new Vector2(1f, 0.5f);
         scene.cameraTransform = Add("Camera", cameraRig).AddComponent<Camera>().transform;
+        scene.cameraTransform.localPosition = new Vector3(0f, 0f, -10f);
         cameraRig.SetActive(true);
 
         GameObject background = Add("Background");

@@ -241,6 +241,7 @@ public class AudioManager : Singleton<AudioManager>
 			return;
 		}
 
+		musicState = (MusicState)state;
 		musicInstance.setParameterByName(audioEventRef.musicStateParameterName, state);
 	}
 
@@ -407,7 +408,7 @@ public class AudioManager : Singleton<AudioManager>
     {
         if (timelineJumpedBackward)
         {
-            lastProcessedBeat = CurrentBeat;
+            lastProcessedBeat = CurrentBeat - 1;
             return;
         }
 
@@ -473,7 +474,7 @@ public class AudioManager : Singleton<AudioManager>
         {
             int beatIndex = startBeat + i;
             int beatInPhrase = Mod(beatIndex, beatsInPhrase);
-            if (activeActionBeats[beatInPhrase]) return beatIndex;
+            if (beatInPhrase < activeActionBeats.Length && activeActionBeats[beatInPhrase]) return beatIndex;
         }
 
         return -1;

@@ -42,6 +42,6 @@ public class CameraMovement : MonoBehaviour
             smoothDeltaPosition = Vector2.Lerp(smoothDeltaPosition, Vector2.zero, Time.deltaTime * cameraOffsetSpeed);
         }
 
-        cameraTransform.localPosition = smoothDeltaPosition;
+        cameraTransform.localPosition = new Vector3(initialCameraPosition.x + smoothDeltaPosition.x, initialCameraPosition.y + smoothDeltaPosition.y, cameraTransform.localPosition.z);
     }
 }

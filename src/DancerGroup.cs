@@ -48,8 +48,8 @@ public class DancerGroup : MonoBehaviour
             GameObject dancer = Instantiate(dancerPrefab, transform);
             Dancer dancerScript = dancer.GetComponent<Dancer>();
 
-            Vector2 randomPosition = new(Random.Range(groupCollider.bounds.min.x * 0.7f, groupCollider.bounds.max.x * 0.7f),
-            Random.Range(groupCollider.bounds.min.y * 0.5f, groupCollider.bounds.max.y * 0.5f));
+            Vector2 randomPosition = new(Random.Range(groupCollider.bounds.center.x - groupCollider.bounds.extents.x * 0.7f, groupCollider.bounds.center.x + groupCollider.bounds.extents.x * 0.7f),
+            Random.Range(groupCollider.bounds.center.y - groupCollider.bounds.extents.y * 0.5f, groupCollider.bounds.center.y + groupCollider.bounds.extents.y * 0.5f));
 
             dancerScript.Initialize(this, randomPosition);
             dancers.Add(dancerScript);

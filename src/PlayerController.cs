@@ -182,21 +182,19 @@ public class PlayerController : Singleton<PlayerController>
         if (selectedMove == currentGroup.currentMove)
         {
             onPlayerMove?.Invoke(window);
+            precisionRecords[window - ActionWindow.Wrong]++;
             if (skillDatabase && skillDatabase.dashEnabled)
             {
                 switch (window)
                 {
                     case ActionWindow.Perfect:
                         dashCharge += DashData?.perfectChargeGain ?? 3f;
-                        precisionRecords[3]++;
                         break;
                     case ActionWindow.Good:
                         dashCharge += DashData?.goodChargeGain ?? 2f;
-                        precisionRecords[2]++;
                         break;
                     case ActionWindow.Bad:
                         dashCharge += DashData?.badChargeGain ?? 1f;
-                        precisionRecords[1]++;
                         break;
                 }
 

@@ -41,10 +41,15 @@ public class AudioTests : SceneTest
         Assert.Equal(new[] { 0, 2, 0 }, triggered);
         Assert.Equal(new[] { 2, 0, 2 }, prepared);
         Assert.Equal(new[] { 0, 1, 2, 3, 0 }, windows);
+
+        GameScene.Set(scene.audio, "beatsInPhrase", 8); // beats 4 to 7 of the phrase are past activeActionBeats
+        triggered.Clear();
+        RunTo(5.01f);
+        Assert.Equal(new[] { 0, 2 }, triggered);
     }
 
     [Fact]
-    public void ALongHitchTriggersOnlyTheLastBeatAndAJumpBackNothing()
+    public void ALongHitchTriggersOnlyTheLastBeatAndALoopItsFirstBeat()
     {
         EngineLoop.RunFrame();
         var triggered = new List<int>();
@@ -55,9 +60,13 @@ public class AudioTests : SceneTest
         Assert.Equal(7, scene.audio.BeatsPassed);
         Assert.Equal(new[] { 2 }, triggered);
 
-        scene.audio.SetMusicPitch(-183f);
+        scene.audio.SetMusicPitch(-183f); // the timeline loops back to beat 0
         EngineLoop.RunFrame();
         Assert.Equal(new[] { 2 }, triggered);
+        scene.audio.SetMusicPitch(1f);
+        EngineLoop.RunFrame();
+        Assert.Equal(new[] { 2, 0 }, triggered);
+        Assert.Equal(8, scene.audio.BeatsPassed);
     }
 
     [Fact]
@@ -105,6 +114,9 @@ public class AudioTests : SceneTest
         Assert.Equal(0f, MusicParameter("music_state"));
         audio.MusicStateValue = MusicState.Theme;
         Assert.Equal(1f, MusicParameter("music_state"));
+        audio.SetMusicState(0f);
+        EngineLoop.RunFrame();
+        Assert.Equal(0f, MusicParameter("music_state"));
         audio.SetMusicBossGauge(5f);
         Assert.Equal(2f, MusicParameter("music_boss_gauge"));
 

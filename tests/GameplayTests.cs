@@ -24,6 +24,7 @@ public class GameplayTests : SceneTest
         Frames(1f);
         Assert.Equal(1f, scene.cameraTransform.localPosition.x, 0.05f);
         Assert.Equal(0f, scene.cameraTransform.localPosition.y, 0.001f);
+        Assert.Equal(-10f, scene.cameraTransform.localPosition.z);
 
         Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         Frames(1f);
@@ -50,6 +51,14 @@ public class GameplayTests : SceneTest
         }
         int[] orders = dancers.OrderBy(dancer => dancer.transform.position.y).Select(dancer => dancer.GetComponent<SpriteRenderer>().sortingOrder).ToArray();
         Assert.Equal(orders.OrderByDescending(order => order), orders);
+
+        scene.group.transform.position = new Vector3(20f, 10f, 0f); // a floor away from the origin
+        scene.group.Initialize(4);
+        Assert.All(scene.group.dancers, dancer =>
+        {
+            Assert.InRange(dancer.transform.position.x, 17.2f, 22.8f);
+            Assert.InRange(dancer.transform.position.y, 8.5f, 11.5f);
+        });
     }
 
     [Fact]
@@ -84,6 +93,11 @@ public class GameplayTests : SceneTest
         Press(KeyFor(scene.group.currentMove));
         Assert.Equal(new[] { ActionWindow.Perfect, ActionWindow.Miss, ActionWindow.Wrong, ActionWindow.Miss }, moves);
         Assert.Equal(1f / 3f, scene.player.GetPrecision01(), 0.001f);
+
+        scene.database.dashEnabled = false; // a timed move still counts for precision
+        SongAt(3010f);
+        Press(KeyFor(scene.group.currentMove));
+        Assert.Equal(0.5f, scene.player.GetPrecision01(), 0.001f);
     }
 
     [Fact]

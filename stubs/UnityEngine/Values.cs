@@ -51,8 +51,9 @@ namespace UnityEngine
 
     public record struct Bounds(Vector3 center, Vector3 size)
     {
-        public Vector3 min => center - size * 0.5f;
-        public Vector3 max => center + size * 0.5f;
+        public Vector3 extents => size * 0.5f;
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
     }
 
     public record struct Color(float r, float g, float b, float a)
