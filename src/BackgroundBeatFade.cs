@@ -17,14 +17,14 @@ public class BackgroundBeatFade : MonoBehaviour
         spriteRenderer = GetComponent<SpriteRenderer>();
 
         if (!audioManager)
-            audioManager = Singleton<AudioManager>.Instance;
+            audioManager = AudioManager.Instance;
     }
 
     void LateUpdate()
     {
         if (!spriteRenderer) return;
 
-        AudioManager manager = audioManager != null ? audioManager : Singleton<AudioManager>.Instance;
+        AudioManager manager = audioManager != null ? audioManager : AudioManager.Instance;
         if (manager == null || !manager.IsPlaying)
         {
             spriteRenderer.color = darkColor;

@@ -111,9 +111,9 @@ public class Debugger : MonoBehaviour
         prepareEndTime = Time.unscaledTime + (60f / audioManager.BPM / gameSpeed);
         prepareBeatIndex = beatIndex;
 
-        if (Singleton<GroupManager>.Instance != null && Singleton<GroupManager>.Instance.dancerGroup != null)
+        if (GroupManager.Instance != null && GroupManager.Instance.dancerGroup != null)
         {
-            DanceMove nextMove = Singleton<GroupManager>.Instance.dancerGroup.GetNextMove();
+            DanceMove nextMove = GroupManager.Instance.dancerGroup.GetNextMove();
             currentDirectionIndex = nextMove != DanceMove.None ? (int)nextMove : 0;
         }
         else
