@@ -435,7 +435,7 @@ public class AudioManager : Singleton<AudioManager>
             beatsPassed += beatDelta;
 
         // Hard cap: if long hitch crossed too many beats, skip stale history.
-        if (currentBeat - lastProcessedBeat > maxBeatsToProcessPerUpdate)
+        if (beatDelta > maxBeatsToProcessPerUpdate)
             lastProcessedBeat = currentBeat - 1;
 
         for (int beatId = lastProcessedBeat + 1; beatId <= currentBeat; beatId++)
@@ -523,8 +523,7 @@ public class AudioManager : Singleton<AudioManager>
     /// </summary>
     public bool IsInWindowOrBetter(ActionWindow minWindow)
     {
-        ActionWindow current = GetCurrentWindow();
-        return (int)current >= (int)minWindow;
+        return GetCurrentWindow() >= minWindow;
     }
 
     /// <summary>
