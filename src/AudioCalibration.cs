@@ -69,7 +69,7 @@ public class AudioCalibration : MonoBehaviour
     float CalculateOffsetFromTap()
     {
         float currentPos = audioManager.SongPosition;
-        float beatDuration = 60f / audioManager.BPM; // Calculate beat duration from current BPM
+        float beatDuration = audioManager.BeatDuration; // Calculate beat duration from current BPM
         float nearest = Mathf.Round(currentPos / beatDuration) * beatDuration;
         return (nearest - currentPos) * 1000f;
     }

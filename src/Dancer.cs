@@ -146,7 +146,7 @@ public class Dancer : MonoBehaviour
     public void SetTarget()
     {
         isNextTarget = true;
-        spriteRenderer.color = Color.purple;
+        spriteRenderer.color = targetColor;
     }
 
     public void Die()

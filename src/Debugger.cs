@@ -99,7 +99,7 @@ public class Debugger : MonoBehaviour
             lastInputTime = Time.unscaledTime;
 
             float songPosition = audioManager.SongPosition;
-            float beatDuration = 60f / audioManager.BPM;
+            float beatDuration = audioManager.BeatDuration;
             float beatOnTrack = Mathf.Floor(songPosition / beatDuration) * beatDuration;
             lastInputOffsetMs = (songPosition - beatOnTrack) * 1000f;
         }
@@ -108,7 +108,7 @@ public class Debugger : MonoBehaviour
     private void OnPrepareNextMove(int beatIndex)
     {
         prepareStartTime = Time.unscaledTime;
-        prepareEndTime = Time.unscaledTime + (60f / audioManager.BPM / gameSpeed);
+        prepareEndTime = Time.unscaledTime + (audioManager.BeatDuration / gameSpeed);
         prepareBeatIndex = beatIndex;
 
         if (GroupManager.Instance != null && GroupManager.Instance.dancerGroup != null)
