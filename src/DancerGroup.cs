@@ -60,7 +60,7 @@ public class DancerGroup : MonoBehaviour
         SetNextMove(0);
     }
 
-    private void SetNextMove(int a)
+    private void SetNextMove(int beatIndex)
     {
         float xMinOutMax = 0;
         float xMaxOutMax = 0;
@@ -126,7 +126,7 @@ public class DancerGroup : MonoBehaviour
         return nextMove;
     }
 
-    private void GoForMove(int a)
+    private void GoForMove(int beatIndex)
     {
         dancers.ForEach(dancer =>
         {

@@ -41,7 +41,7 @@ public class PlayerController : Singleton<PlayerController>
     public float GetPrecision01()
     {
         int total = 0;
-        foreach (int i in precisionRecords) { total += i; }
+        foreach (int count in precisionRecords) { total += count; }
         return total == 0 ? 0 : (precisionRecords[1] * 0.5f + precisionRecords[2] * 0.8f + 3 * precisionRecords[3]) / (3f * total);
     }
 
